@@ -145,9 +145,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             ClientSize = new Size(420, 80);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.Manual;
-            Button ok = new Button { Text = "OK", Location = new Point(190, 42) };
+            Button ok = new Button { Text = "OK", Location = new Point(190, 42), Width = 110 };
             Button cancel = new Button { Text = "Cancel", Location = new Point(300, 42), Width = 110 };
-            ok.Width = cancel.Width;
             ok.Click += (sender, e) => Answer(DialogResult.OK);
             cancel.Click += (sender, e) => Answer(DialogResult.Cancel);
             Controls.AddRange(new Control[] { Input, ok, cancel });
