@@ -360,14 +360,15 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                         }
                         // The save runs in the background. The progress window stays shown and the
                         // buttons stay disabled until the finished handler reports a final status.
-                        _dclController.SaveDiagnosticsInfo(savePath);
                         _dclController.SystemDiagnosticsFinished += new Controller.SystemDiagnosticsEventHandler(this._dclController_SystemDiagnosticsFinished);
+                        _dclController.SaveDiagnosticsInfo(savePath);
                     }
                     catch (DRAVEVIO.Robotics.GeneralException dclEx)
                     {
+                        _dclController.SystemDiagnosticsFinished -= new Controller.SystemDiagnosticsEventHandler(this._dclController_SystemDiagnosticsFinished);
                         // Not-ready and invalid-path errors are handled the same way. The UI is
-                        // restored and a failure message is shown. Any other controller error is
-                        // rethrown.
+                        // restored and a failure message is shown. Any other controller error
+                        // restores the UI and is rethrown.
                         if (dclEx.HResult == StorageDeviceNotReady)
                         {
                             _closeProgressDialog();
@@ -387,6 +388,8 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                         }
                         else
                         {
+                            _closeProgressDialog();
+                            ButtonsEnabled = true;
                             ExceptionHelp.ReThrowException(this, "ActionItem_Click", dclEx);
                         }
                     }
@@ -651,9 +654,9 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                             {
                                 // Any existing file at the destination is deleted first, so the
                                 // copy is made onto a free name.
-                                if (System.IO.File.Exists(orgSavedPath))
+                                if (fileSystem.FileExists(orgSavedPath))
                                 {
-                                    System.IO.File.Delete(orgSavedPath);
+                                    fileSystem.RemoveFile(orgSavedPath);
                                 }
                                 fileSystem.CopyFile(file, orgSavedPath);
                                 fileSystem.RemoveDirectory(TEMPDIR);

@@ -49,6 +49,11 @@ namespace DRAVEVIO.Robotics.Dcl
         public event SystemDiagnosticsEventHandler SystemDiagnosticsFinished;
 
         /// <summary>
+        /// How long a save takes, in milliseconds; at 0 it is done within SaveDiagnosticsInfo.
+        /// </summary>
+        public static int SaveTime { get; set; } = 500;
+
+        /// <summary>
         /// The controller's one storage device: its memory, this machine's temp folder.
         /// </summary>
         public List<StorageDeviceInfo> GetStorageDevices()
@@ -58,7 +63,8 @@ namespace DRAVEVIO.Robotics.Dcl
 
         /// <summary>
         /// Checks the path's device (its first folder) and folder, then writes the diagnostics
-        /// file on a background thread and reports the status through SystemDiagnosticsFinished.
+        /// file, on a background thread unless SaveTime is 0, and reports the status through
+        /// SystemDiagnosticsFinished.
         /// </summary>
         public void SaveDiagnosticsInfo(string path)
         {
@@ -71,10 +77,9 @@ namespace DRAVEVIO.Robotics.Dcl
             {
                 throw new GeneralException("Invalid path: " + path, InvalidPath);
             }
-            new Thread(() =>
+            ThreadStart save = () =>
             {
-                // The controller takes a moment, and its caller subscribes once this call returns.
-                Thread.Sleep(500);
+                Thread.Sleep(SaveTime);
                 Report(InProgress);
                 int status = Successful;
                 try
@@ -86,7 +91,15 @@ namespace DRAVEVIO.Robotics.Dcl
                     status = NotReady;
                 }
                 Report(status);
-            }) { IsBackground = true }.Start();
+            };
+            if (SaveTime == 0)
+            {
+                save();
+            }
+            else
+            {
+                new Thread(save) { IsBackground = true }.Start();
+            }
         }
 
         private void Report(int status)
@@ -138,6 +151,16 @@ namespace DRAVEVIO.Robotics.Dcl
         public bool DirectoryExists(string path)
         {
             return Directory.Exists(LocalPath(path));
+        }
+
+        public bool FileExists(string path)
+        {
+            return File.Exists(LocalPath(path));
+        }
+
+        public void RemoveFile(string path)
+        {
+            File.Delete(LocalPath(path));
         }
 
         public void CreateDirectory(string path)

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.Tps.ControlPanel;
 using DRAVEVIO.Robotics.Tps.Controls;
@@ -43,6 +44,7 @@ public class PanelTests : IDisposable
             pad.Close();
         }
         _window.Dispose();
+        Controller.SaveTime = 500;
         Directory.Delete(_folder, true);
     }
 
@@ -156,6 +158,10 @@ public class PanelTests : IDisposable
         // A folder where the file should go: the controller reports that the write failed.
         PickFolder(_folder);
         Directory.CreateDirectory(_folder + "/SysDiagnosticsData");
+        Save();
+        AssertFailed();
+        // The same, reported before SaveDiagnosticsInfo returns.
+        Controller.SaveTime = 0;
         Save();
         AssertFailed();
     }
