@@ -82,8 +82,8 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
             }
         }
         private string TEMPDIR=string.Empty;
-        private string _paramName=string.Empty;
-        List<StorageDeviceInfo> li;
+        private string _memoryDeviceName=string.Empty;
+        List<StorageDeviceInfo> _storageDevices;
         /// <summary>
         /// The constructor of the class
         /// </summary>
@@ -103,20 +103,20 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                 // This needs _tpsRM and _dclFileSystem, which are created above. It also sets
                 // ActionItemEnabled to true, so the platform check further down must run after it.
                 InitializeComponent();
-                li = _dclController.GetStorageDevices();                
-                foreach (StorageDeviceInfo info in li)
+                _storageDevices = _dclController.GetStorageDevices();                
+                foreach (StorageDeviceInfo info in _storageDevices)
                 {
                     StorageDeviceType devType = info.Type;
                     if (devType == StorageDeviceType.Memory)
                     {
-                        _paramName=info.Name.ToString();
+                        _memoryDeviceName=info.Name.ToString();
                         break;
                     }
                 }
                 // TEMPDIR is built from the name of the first Memory storage device. If no such
-                // device is listed, _paramName stays empty and the folder starts at
+                // device is listed, _memoryDeviceName stays empty and the folder starts at
                 // "/temp/diagnostics/".
-                TEMPDIR=_paramName+"/temp/diagnostics/";
+                TEMPDIR=_memoryDeviceName+"/temp/diagnostics/";
                 // Any platform other than WinCE is treated as a virtual controller. The user is
                 // told so, and the action item is disabled.
                 if (Environment.OSVersion.Platform != PlatformID.WinCE)
