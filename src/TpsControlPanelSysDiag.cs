@@ -106,8 +106,7 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                 _storageDevices = _dclController.GetStorageDevices();                
                 foreach (StorageDeviceInfo info in _storageDevices)
                 {
-                    StorageDeviceType devType = info.Type;
-                    if (devType == StorageDeviceType.Memory)
+                    if (info.Type == StorageDeviceType.Memory)
                     {
                         _memoryDeviceName=info.Name.ToString();
                         break;
@@ -560,8 +559,7 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                 AlphaPad alphaPad = (AlphaPad)sender;
                 if (alphaPad.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    string input = alphaPad.SelectedText;
-                    _fileNameTextBox.Text = input;
+                    _fileNameTextBox.Text = alphaPad.SelectedText;
                     _createdAtTextBox.Text = string.Format("{0}{1}", _pathTextBox.Text, _fileNameTextBox.Text);
                 }
                 alphaPad.Dispose();
@@ -744,11 +742,7 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
 
         private void _updateTextBoxes()
         {
-            // The discard has no effect. The folder text is read again below.
-            _ = _pathTextBox.Text;
-            string name = "SysDiagnosticsData";
-            string temp = name;
-            _fileNameTextBox.Text = temp;
+            _fileNameTextBox.Text = "SysDiagnosticsData";
             // The full path is the folder text followed by the file name. The folder text ends
             // with "/" both at startup and after browsing.
             _createdAtTextBox.Text = string.Format("{0}{1}", _pathTextBox.Text, _fileNameTextBox.Text);
