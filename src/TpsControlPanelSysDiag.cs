@@ -212,9 +212,9 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                 _pathLabel.Font = TpsFont.Font10b;
                 _fileNameLabel.Font = TpsFont.Font10b;
                 _createdAtLabel.Font = TpsFont.Font10b;
-                _pathLabel.Size = new System.Drawing.Size(430, 24); ;
-                _fileNameLabel.Size = new System.Drawing.Size(430, 24); ;
-                _createdAtLabel.Size = new System.Drawing.Size(430, 24); ;
+                _pathLabel.Size = new System.Drawing.Size(430, 24);
+                _fileNameLabel.Size = new System.Drawing.Size(430, 24);
+                _createdAtLabel.Size = new System.Drawing.Size(430, 24);
 
                 _pathTextBox = new TextBox();
                 _pathTextBox.Font = TpsFont.Font13;
